@@ -1,0 +1,45 @@
+using Unity.Cinemachine;
+
+using UnityEngine;
+
+/// <summary>
+/// Mouse-look applied at the Aim stage, with pitch clamped and yaw unbounded.
+/// </summary>
+public class CinemachinePOVExtension : CinemachineExtension
+{
+    [SerializeField]
+    private float clampAngle = 80;
+    [SerializeField]
+    private float sensitivity = 10;
+    private Vector3 startingRotation;
+
+    protected override void PostPipelineStageCallback(CinemachineVirtualCameraBase vcam, CinemachineCore.Stage stage, ref CameraState state, float deltaTime)
+    {
+       // While paused, the camera orientation is left as the pipeline set it.
+       if (Time.timeScale == 0f) return;
+    
+        if (vcam.Follow)
+        {
+            if (stage == CinemachineCore.Stage.Aim)
+            {
+
+                // Zero marks "not read yet". A transform whose rotation is exactly zero is re-read
+                // each call until the mouse moves it.
+                if(startingRotation == Vector3.zero)
+                {
+                    startingRotation = transform.localRotation.eulerAngles;
+                }
+
+                
+                Vector2 deltaInput = new Vector2(Input.GetAxis("Mouse X"), Input.GetAxis("Mouse Y"));
+                // x stores yaw and y stores pitch, which is why line 563 swaps them into Euler
+                // order.
+                startingRotation.x += deltaInput.x * Time.deltaTime * sensitivity;
+                startingRotation.y += -deltaInput.y * Time.deltaTime * sensitivity;
+                startingRotation.y = Mathf.Clamp(startingRotation.y, -clampAngle, clampAngle);
+
+                state.RawOrientation = Quaternion.Euler(startingRotation.y, startingRotation.x, 0);
+            }
+        }
+    }
+}
