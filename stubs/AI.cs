@@ -1,0 +1,63 @@
+// Stand-in for the engine's navigation (UnityEngine.AI) and the AI Navigation package
+// (Unity.AI.Navigation): no navmesh is baked. An agent walks straight to its destination.
+using UnityEngine;
+
+namespace UnityEngine.AI
+{
+    public struct NavMeshHit
+    {
+        public Vector3 position;
+    }
+
+    public static class NavMesh
+    {
+        public const int AllAreas = -1;
+
+        /// <summary>Gives the point itself.</summary>
+        public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
+        {
+            hit = new NavMeshHit { position = sourcePosition };
+            return true;
+        }
+    }
+
+    public class NavMeshAgent : Behaviour
+    {
+        public float speed = 3.5f;
+        public bool isStopped;
+        bool hasDestination;
+        Vector3 destination;
+
+        public bool pathPending => false;
+        public float remainingDistance => hasDestination ? Vector3.Distance(transform.position, destination) : 0f;
+
+        public bool SetDestination(Vector3 target)
+        {
+            destination = target;
+            hasDestination = true;
+            return true;
+        }
+
+        /// <summary>Walks toward the destination at speed, turned to where it walks.</summary>
+        internal void Step(float dt)
+        {
+            if (!isActiveAndEnabled || isStopped || !hasDestination) return;
+            Vector3 to = destination - transform.position;
+            float step = speed * dt;
+            transform.position = to.magnitude <= step ? destination : transform.position + to.normalized * step;
+            var flat = new Vector3(to.x, 0f, to.z);
+            if (flat != Vector3.zero) transform.rotation = Quaternion.LookRotation(flat);
+        }
+    }
+}
+
+namespace Unity.AI.Navigation
+{
+    public class NavMeshSurface : MonoBehaviour
+    {
+        public bool built { get; private set; }
+
+        /// <summary>Marks the surface built; nothing is baked.</summary>
+        public void BuildNavMesh() => built = true;
+    }
+}
