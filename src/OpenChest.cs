@@ -47,8 +47,6 @@ public class OpenChest : MonoBehaviour
                 // Disabling the trigger stops a second hit from giving another key and more money.
                 chestCollider.enabled = false;
 
-                StartCoroutine(DestroyLock());
-
                 // Rotate the lid to its open state (if chestLid is set)
                 if (chestLid != null)
                 {
@@ -62,6 +60,9 @@ public class OpenChest : MonoBehaviour
                 PlayerPrefs.SetInt("Money", PlayerPrefs.GetInt("Money") + randomMoneyAmount);
                 Debug.Log("Key collected!" + playerInventory.keysCollected + " Money: " + PlayerPrefs.GetInt("Money"));
                 }
+
+                // Started after the money is drawn, as its first part sets the coin burst from it.
+                StartCoroutine(DestroyLock());
             }
     }
     void Update()
