@@ -930,8 +930,8 @@ public class Generator3D : MonoBehaviour
     }
 
     /// <summary>
-    /// Needs at least five rooms in the list, because it stops only after five different rooms are
-    /// picked.
+    /// Needs at least five rooms with floor cells, because it stops only after five different rooms
+    /// are picked.
     /// </summary>
     public List<Vector3Int> GetKeyRoomPositions()
     {
@@ -941,6 +941,9 @@ public class Generator3D : MonoBehaviour
         while(count < 5) 
         { 
             Room room = GetRandomRoom(); 
+            // A room without floor cells would hand back a cell of another room, maybe one already
+            // picked.
+            if (!roomPositions.ContainsKey(room) || roomPositions[room].Count == 0) continue;
             Vector3Int newPosition = GetRandomPositionInRoom(room); 
             // The position is drawn before the duplicate check, so repeats still use up random
             // draws.
