@@ -80,7 +80,7 @@ namespace UnityEngine
                 fields = new List<FieldInfo>();
                 for (var t = from.GetType(); t != typeof(Component); t = t.BaseType)
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if ((f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField))))
+                        if (!f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField))))
                             fields.Add(f);
                 serializedFields[from.GetType()] = fields;
             }
