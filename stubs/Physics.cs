@@ -26,9 +26,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
-        public float distance;
-        public Transform transform => collider.transform;
     }
 
     /// <summary>An axis-aligned box in world space.</summary>
@@ -216,7 +213,7 @@ namespace UnityEngine
                 }
                 if (miss || near > best) continue;
                 best = near;
-                hitInfo = new RaycastHit { collider = c, distance = near, point = ray.origin + ray.direction * near };
+                hitInfo = new RaycastHit { collider = c };
             }
             return hitInfo.collider != null;
         }
