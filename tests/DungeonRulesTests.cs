@@ -9,16 +9,6 @@ public class DungeonRulesTests
 {
     static Vertex V(float x, float y, float z) => new Vertex(new Vector3(x, y, z));
 
-    static int Components(int n, IEnumerable<(int, int)> pairs)
-    {
-        var parent = Enumerable.Range(0, n).ToArray();
-        int Find(int i) => parent[i] == i ? i : parent[i] = Find(parent[i]);
-        int count = n;
-        foreach (var (a, b) in pairs)
-            if (Find(a) != Find(b)) { parent[Find(a)] = Find(b); count--; }
-        return count;
-    }
-
     [Fact]
     public void DelaunayJoinsDegenerateSetsIntoOneGraphOfInputVertices()
     {
@@ -41,7 +31,7 @@ public class DungeonRulesTests
             var pairs = edges.Select(e => (Math.Min(index[e.U], index[e.V]), Math.Max(index[e.U], index[e.V]))).ToList();
             Assert.Equal(pairs.Count, pairs.Distinct().Count());
             Assert.All(set, v => Assert.Contains(edges, e => e.U == v || e.V == v));
-            Assert.Equal(1, Components(set.Count, pairs));
+            Assert.Equal(1, GameTest.Groups(set, edges.Select(e => (e.U, e.V))));
         }
     }
 

@@ -20,14 +20,6 @@ public class DungeonTests : GameTest
         Engine.RunFrame();
     }
 
-    static int Groups(IEnumerable<(object, object)> links, IEnumerable<object> nodes)
-    {
-        var group = nodes.ToDictionary(n => n, n => n);
-        object Find(object n) => group[n] == n ? n : group[n] = Find(group[n]);
-        foreach (var (a, b) in links) group[Find(a)] = Find(b);
-        return group.Keys.Select(Find).Distinct().Count();
-    }
-
     [Fact]
     public void EverySeedBuildsAWholeDungeon()
     {
@@ -54,10 +46,11 @@ public class DungeonTests : GameTest
             }
 
             var edges = Field<Delaunay3D>(Generator, "delaunay").Edges;
-            Assert.Equal(1, Groups(edges.Select(e => ((object)e.U, (object)e.V)), edges.SelectMany(e => new[] { e.U, e.V }).Distinct()));
-            Assert.Equal(rooms.Count, edges.SelectMany(e => new[] { e.U, e.V }).Distinct().Count());
+            var vertices = edges.SelectMany(e => new[] { e.U, e.V }).Distinct().ToList();
+            Assert.Equal(1, Groups(vertices, edges.Select(e => (e.U, e.V))));
+            Assert.Equal(rooms.Count, vertices.Count);
             var selected = Field<HashSet<Prim.Edge>>(Generator, "selectedEdges");
-            Assert.Equal(1, Groups(selected.Select(e => ((object)e.U, (object)e.V)), edges.SelectMany(e => new[] { e.U, e.V }).Distinct()));
+            Assert.Equal(1, Groups(vertices, selected.Select(e => (e.U, e.V))));
             extra += selected.Count - (rooms.Count - 1);
             notInTree += edges.Count - (rooms.Count - 1);
 

@@ -1,6 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -61,14 +62,16 @@ public abstract class GameTest : IDisposable
     protected static GameObject[] Tagged(string tag) => GameObject.FindGameObjectsWithTag(tag);
 
     /// <summary>A serialized or private field, as the inspector shows it.</summary>
-    protected static T Field<T>(object target, string name)
+    protected static T Field<T>(object target, string name) =>
+        (T)(Scenes.FieldOf(target, name) ?? throw new ArgumentException(name)).GetValue(target);
+
+    /// <summary>How many separate groups the links make of the nodes.</summary>
+    internal static int Groups<T>(IEnumerable<T> nodes, IEnumerable<(T, T)> links)
     {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null) return (T)field.GetValue(target);
-        }
-        throw new ArgumentException(name);
+        var group = nodes.ToDictionary(n => n, n => n);
+        T Find(T n) => Equals(group[n], n) ? n : group[n] = Find(group[n]);
+        foreach (var (a, b) in links) group[Find(a)] = Find(b);
+        return group.Keys.Select(Find).Distinct().Count();
     }
 
     protected static GameObject Sword => GameObject.FindGameObjectWithTag("WeaponPosition").transform.GetChild(0).gameObject;
