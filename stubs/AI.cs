@@ -1,5 +1,6 @@
 // Stand-in for the engine's navigation (UnityEngine.AI) and the AI Navigation package
-// (Unity.AI.Navigation): no navmesh is baked. An agent walks straight to its destination.
+// (Unity.AI.Navigation): no navmesh is baked. An agent stays on the level it stands on: it walks
+// on level ground at its own height toward its destination, and distances are measured on that level.
 using UnityEngine;
 
 namespace UnityEngine.AI
@@ -29,7 +30,14 @@ namespace UnityEngine.AI
         Vector3 destination;
 
         public bool pathPending => false;
-        public float remainingDistance => hasDestination ? Vector3.Distance(transform.position, destination) : 0f;
+        public float remainingDistance => hasDestination ? OnLevel().magnitude : 0f;
+
+        //From the agent to its destination, on the agent's level.
+        Vector3 OnLevel()
+        {
+            Vector3 to = destination - transform.position;
+            return new Vector3(to.x, 0f, to.z);
+        }
 
         public bool SetDestination(Vector3 target)
         {
@@ -38,15 +46,14 @@ namespace UnityEngine.AI
             return true;
         }
 
-        /// <summary>Walks toward the destination at speed, turned to where it walks.</summary>
+        /// <summary>Walks on its level toward the destination at speed, turned to where it walks.</summary>
         internal void Step(float dt)
         {
             if (!isActiveAndEnabled || isStopped || !hasDestination) return;
-            Vector3 to = destination - transform.position;
+            Vector3 to = OnLevel();
             float step = speed * dt;
-            transform.position = to.magnitude <= step ? destination : transform.position + to.normalized * step;
-            var flat = new Vector3(to.x, 0f, to.z);
-            if (flat != Vector3.zero) transform.rotation = Quaternion.LookRotation(flat);
+            transform.position += to.magnitude <= step ? to : to.normalized * step;
+            if (to != Vector3.zero) transform.rotation = Quaternion.LookRotation(to);
         }
     }
 }

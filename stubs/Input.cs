@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum KeyCode { None, Space, Escape, F, Mouse0 }
+    public enum KeyCode { Space, Escape, F, Mouse0 }
 
     public enum CursorLockMode { None, Locked, Confined }
 

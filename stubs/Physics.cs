@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Impulse }
 
     public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
 
@@ -134,20 +134,12 @@ namespace UnityEngine
     {
         public bool isKinematic;
         public bool useGravity = true;
-        public float mass = 1f;
         public Vector3 velocity;
         public Vector3 angularVelocity;
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => velocity += Change(force, mode);
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => angularVelocity += Change(torque, mode);
-
-        Vector3 Change(Vector3 amount, ForceMode mode) => mode switch
-        {
-            ForceMode.Force => amount / mass * Time.deltaTime,
-            ForceMode.Acceleration => amount * Time.deltaTime,
-            ForceMode.Impulse => amount / mass,
-            _ => amount
-        };
+        // Only impulses are applied, to a unit mass.
+        public void AddForce(Vector3 force, ForceMode mode) => velocity += force;
+        public void AddTorque(Vector3 torque, ForceMode mode) => angularVelocity += torque;
 
         internal void Step(float dt)
         {
