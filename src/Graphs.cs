@@ -77,8 +77,9 @@ namespace Graphs
             int n = vertices.Count;
             if (n < 2) return;
 
-            // Double copies, each nudged by up to 1e-4 of the extent so that cospherical points no
-            // longer tie.
+            // Double copies, each nudged by up to 1e-7 of the extent so that cospherical points no
+            // longer tie. The nudge stays far below how much any sphere the helper corners allow
+            // bends over a cell, so on flat layouts it keeps no edge the exact points don't allow.
             points = new double[n + 4][];
             var min = new double[] { double.MaxValue, double.MaxValue, double.MaxValue };
             var max = new double[] { double.MinValue, double.MinValue, double.MinValue };
@@ -96,7 +97,7 @@ namespace Graphs
             var random = new System.Random(7919);
             for (int i = 0; i < n; i++)
             {
-                for (int k = 0; k < 3; k++) points[i][k] += (random.NextDouble() * 2 - 1) * extent * 1e-4;
+                for (int k = 0; k < 3; k++) points[i][k] += (random.NextDouble() * 2 - 1) * extent * 1e-7;
             }
 
             // Helper tetrahedron far around all points, at indices n to n + 3.

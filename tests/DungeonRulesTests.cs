@@ -36,6 +36,20 @@ public class DungeonRulesTests
     }
 
     [Fact]
+    public void DelaunayKeepsOnlyEdgesWithAnEmptySphereOnNearFlatSets()
+    {
+        // Four room centres on one level and one two levels down, as the example's rooms lie.
+        // Every sphere through (1,3,10) and (9.5,3,14.5) holds one of the other two on that level.
+        var set = new List<Vertex> { V(3.5f, 3, 17.5f), V(1, 3, 10), V(7.5f, 3, 9), V(9.5f, 3, 14.5f), V(12.5f, 1, 6.5f) };
+
+        var pairs = Delaunay3D.Triangulate(set).Edges
+            .Select(e => (Math.Min(set.IndexOf(e.U), set.IndexOf(e.V)), Math.Max(set.IndexOf(e.U), set.IndexOf(e.V))));
+
+        var expected = from a in Enumerable.Range(0, 5) from b in Enumerable.Range(a + 1, 4 - a) where (a, b) != (1, 3) select (a, b);
+        Assert.Equal(expected, pairs.OrderBy(p => p));
+    }
+
+    [Fact]
     public void PrimPicksTheShortestTreeWhateverTheEdgeDirection()
     {
         Vertex a = V(0, 0, 0), b = V(4, 0, 0), c = V(4, 0, 3), d = V(0, 0, 2);
