@@ -89,17 +89,25 @@ public class DungeonRulesTests
     static DungeonPathfinder3D Finder() => new DungeonPathfinder3D(new Vector3Int(8, 3, 8));
 
     [Fact]
-    public void PathGoesAroundABlockedCell()
+    public void PathTakesTheCheaperDetourAroundABlockedCell()
     {
         Vector3Int start = new(0, 0, 2), end = new(4, 0, 2);
         var walls = new HashSet<Vector3Int> { new(2, 0, 2), new(2, 0, 3) };
+        var cost = Cost(walls, false);
 
-        var path = Finder().FindPath(start, end, Cost(walls, false));
+        // The shorter detour passes z = 1, where a step costs 5; the longer one passes z = 4.
+        var path = Finder().FindPath(start, end, (from, to) =>
+        {
+            var step = cost(from, to);
+            if (to.Position.z < 2) step.cost = 5;
+            return step;
+        });
 
         Assert.Equal(start, path.First());
         Assert.Equal(end, path.Last());
         Assert.DoesNotContain(path, walls.Contains);
-        Assert.Equal(7, path.Count); // shortest detour passes z = 1
+        Assert.Equal(9, path.Count);
+        Assert.Contains(new Vector3Int(2, 0, 4), path);
         Assert.All(path.Zip(path.Skip(1)), s => Assert.Equal(1, Math.Abs(s.First.x - s.Second.x) + Math.Abs(s.First.z - s.Second.z) + Math.Abs(s.First.y - s.Second.y)));
     }
 

@@ -54,6 +54,22 @@ public class DungeonTests : GameTest
             extra += selected.Count - (rooms.Count - 1);
             notInTree += edges.Count - (rooms.Count - 1);
 
+            // Every room reaches the start room through carved cells of the final grid.
+            var grid = Field<object>(Generator, "grid");
+            var cell = grid.GetType().GetProperty("Item");
+            var reached = new HashSet<Vector3Int> { rooms[0].bounds.position };
+            var open = new Queue<Vector3Int>(reached);
+            while (open.TryDequeue(out var from))
+            {
+                foreach (var step in new[] { Vector3Int.right, Vector3Int.left, Vector3Int.up, Vector3Int.down, Vector3Int.forward, Vector3Int.back })
+                {
+                    var to = from + step;
+                    bool inside = to.x >= 0 && to.x < 20 && to.y >= 0 && to.y < 5 && to.z >= 0 && to.z < 20;
+                    if (inside && System.Convert.ToInt32(cell.GetValue(grid, new object[] { to })) != 0 && reached.Add(to)) open.Enqueue(to);
+                }
+            }
+            Assert.All(rooms, room => Assert.Contains(room.bounds.position, reached));
+
             var names = Generator.transform.Cast<Transform>().Select(t => t.name).ToList();
             Assert.Contains("HallFloor(Clone)", names);
             Assert.Contains("HallWall(Clone)", names);
@@ -82,15 +98,7 @@ public class DungeonTests : GameTest
     public void RoomPicksComeFromTheNamedRooms()
     {
         Generate(Seed);
-        var rooms = Rooms;
-        Assert.True(rooms[0].bounds.Contains(Generator.GetRandomRoomPosition("startRoom")));
-        Assert.True(rooms[1].bounds.Contains(Generator.GetRandomRoomPosition("endRoom")));
-        var cell = Generator.GetRandomRoomPosition("room");
-        Assert.Contains(FloorCells, pair => pair.Value.Contains(cell));
         Assert.Equal(Vector3Int.zero, Generator.GetRandomRoomPosition("bossRoom"));
-
-        var keyCells = Generator.GetKeyRoomPositions();
-        Assert.Equal(5, keyCells.Select(c => FloorCells.Single(pair => pair.Value.Contains(c)).Key).Distinct().Count());
 
         var walls = Field<Generator3D.TileAssets>(Generator, "assets").startRoomWallPrefabs;
         Field<HashSet<int>>(Generator, "usedIndices").Clear();

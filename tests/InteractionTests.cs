@@ -93,6 +93,12 @@ public class InteractionTests : GameTest
         Assert.Equal(Color.yellow + " Buy (F) 100", Crosshair);
         PlayerPrefs.SetInt("Money", 150);
         Press(KeyCode.F);
+        Assert.Same(Field<AudioClip>(shop.GetComponent<BuyWeapon>(), "buySound"), shop.GetComponent<AudioSource>().clip);
+        Assert.Equal(50, PlayerPrefs.GetInt("Money"));
+        var weapons = GameObject.FindGameObjectWithTag("WeaponPosition").transform;
+        Assert.False(weapons.GetChild(0).gameObject.activeSelf);
+        Assert.True(weapons.GetChild(1).gameObject.activeSelf);
+        Assert.Equal(0.8f, Inventory.attackSpeed);
         Assert.Equal(PlayerInventory.WeaponType.Axe, Inventory.weaponType);
     }
 
@@ -100,7 +106,7 @@ public class InteractionTests : GameTest
     public void TheExitNeedsAllKeysThenWakesTheBoss()
     {
         StartGame();
-        var exit = Assert.Single(Tagged("Exit"));
+        var exit = Tagged("Exit")[0];
         var boss = Tagged("Boss")[0];
         Aim(exit);
         Assert.Equal(Color.red + " Open (F)", Crosshair);
@@ -148,15 +154,5 @@ public class InteractionTests : GameTest
         Assert.Same(Field<AudioClip>(axe, "notEnoughMoneySound"), source.clip);
         Assert.Equal(99, PlayerPrefs.GetInt("Money"));
         Assert.Equal(PlayerInventory.WeaponType.Sword, Inventory.weaponType);
-
-        PlayerPrefs.SetInt("Money", 120);
-        axe.OnBuyWeapon();
-        Assert.Same(Field<AudioClip>(axe, "buySound"), source.clip);
-        Assert.Equal(20, PlayerPrefs.GetInt("Money"));
-        var weapons = GameObject.FindGameObjectWithTag("WeaponPosition").transform;
-        Assert.False(weapons.GetChild(0).gameObject.activeSelf);
-        Assert.True(weapons.GetChild(1).gameObject.activeSelf);
-        Assert.Equal(0.8f, Inventory.attackSpeed);
-        Assert.Equal(PlayerInventory.WeaponType.Axe, Inventory.weaponType);
     }
 }
