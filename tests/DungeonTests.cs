@@ -54,21 +54,14 @@ public class DungeonTests : GameTest
             extra += selected.Count - (rooms.Count - 1);
             notInTree += edges.Count - (rooms.Count - 1);
 
-            // Every room reaches the start room through carved cells of the final grid.
+            // Every room reaches the start room through carved cells of the final grid: they make one group.
             var grid = Field<object>(Generator, "grid");
             var cell = grid.GetType().GetProperty("Item");
-            var reached = new HashSet<Vector3Int> { rooms[0].bounds.position };
-            var open = new Queue<Vector3Int>(reached);
-            while (open.TryDequeue(out var from))
-            {
-                foreach (var step in new[] { Vector3Int.right, Vector3Int.left, Vector3Int.up, Vector3Int.down, Vector3Int.forward, Vector3Int.back })
-                {
-                    var to = from + step;
-                    bool inside = to.x >= 0 && to.x < 20 && to.y >= 0 && to.y < 5 && to.z >= 0 && to.z < 20;
-                    if (inside && System.Convert.ToInt32(cell.GetValue(grid, new object[] { to })) != 0 && reached.Add(to)) open.Enqueue(to);
-                }
-            }
-            Assert.All(rooms, room => Assert.Contains(room.bounds.position, reached));
+            var carved = (from x in Enumerable.Range(0, 20) from y in Enumerable.Range(0, 5) from z in Enumerable.Range(0, 20)
+                          select new Vector3Int(x, y, z)).Where(c => System.Convert.ToInt32(cell.GetValue(grid, new object[] { c })) != 0).ToHashSet();
+            var links = from c in carved from step in new[] { Vector3Int.right, Vector3Int.up, Vector3Int.forward }
+                        where carved.Contains(c + step) select (c, c + step);
+            Assert.Equal(1, Groups(carved, links));
 
             var names = Generator.transform.Cast<Transform>().Select(t => t.name).ToList();
             Assert.Contains("HallFloor(Clone)", names);
