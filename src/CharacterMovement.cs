@@ -78,9 +78,6 @@ public class CharacterMovement : MonoBehaviour
 
         controller.Move(move * Time.deltaTime * playerSpeed);
 
-        // Gravity effect
-        controller.Move(playerVelocity * Time.deltaTime);
-
         //ground Check
         HandleGroundCheck();
 

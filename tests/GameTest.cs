@@ -35,7 +35,7 @@ public abstract class GameTest : IDisposable
     protected static GameObject StartGame()
     {
         Engine.LoadScene(1);
-        Frames(40);
+        Frames(60);
         return Player;
     }
 

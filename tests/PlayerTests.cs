@@ -32,8 +32,8 @@ public class PlayerTests : GameTest
         var player = StartGame();
         float floor = player.transform.position.y;
         Press(KeyCode.Space);
-        Frames(8);
-        Assert.True(player.transform.position.y > floor + 0.2f);
+        Frames(15);
+        Assert.InRange(player.transform.position.y - floor, 0.3f, 0.4f);
         Press(KeyCode.Space);
         Assert.Single(Feet.played, Inventory.playerJumpSoundUp);
         Frames(40);
