@@ -27,12 +27,14 @@ public class CinemachinePOVExtension : CinemachineExtension
                 // each call until the mouse moves it.
                 if(startingRotation == Vector3.zero)
                 {
-                    startingRotation = transform.localRotation.eulerAngles;
+                    // Read as (yaw, pitch), pitch from -180 to 180 so an upward tilt survives the
+                    // clamp.
+                    startingRotation = new Vector3(transform.localRotation.eulerAngles.y, Mathf.DeltaAngle(0f, transform.localRotation.eulerAngles.x), 0f);
                 }
 
                 
                 Vector2 deltaInput = new Vector2(Input.GetAxis("Mouse X"), Input.GetAxis("Mouse Y"));
-                // x stores yaw and y stores pitch, which is why line 563 swaps them into Euler
+                // x stores yaw and y stores pitch, which is why the last line swaps them into Euler
                 // order.
                 startingRotation.x += deltaInput.x * Time.deltaTime * sensitivity;
                 startingRotation.y += -deltaInput.y * Time.deltaTime * sensitivity;

@@ -267,6 +267,14 @@ namespace UnityEngine
         public static float Cos(float f) => MathF.Cos(f);
         public static float Ceil(float f) => MathF.Ceiling(f);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+
+        /// <summary>The shortest turn from current to target, in degrees from -180 to 180.</summary>
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = (target - current) % 360f;
+            if (delta < 0f) delta += 360f;
+            return delta > 180f ? delta - 360f : delta;
+        }
     }
 
     public struct Color

@@ -75,8 +75,11 @@ public class PlayerTests : GameTest
     {
         StartGame();
         var camera = Camera.main.transform;
+        Object.FindAnyObjectByType<CinemachineCamera>().transform.rotation = Quaternion.Euler(-20f, 90f, 0f);
+        Frames(1);
+        Assert.Equal(340f, camera.rotation.eulerAngles.x, 1);
         Hold("Mouse X", 30, 6);
-        Assert.Equal(30f, camera.rotation.eulerAngles.y, 1);
+        Assert.Equal(120f, camera.rotation.eulerAngles.y, 1);
         Hold("Mouse Y", -60, 60);
         Assert.Equal(80f, camera.rotation.eulerAngles.x, 1);
 
@@ -85,7 +88,7 @@ public class PlayerTests : GameTest
         Time.timeScale = 1f;
         Object.FindAnyObjectByType<CinemachineCamera>().Follow = null;
         Hold("Mouse X", 30, 6);
-        Assert.Equal(30f, camera.rotation.eulerAngles.y, 1);
+        Assert.Equal(120f, camera.rotation.eulerAngles.y, 1);
     }
 
     [Fact]
