@@ -31,10 +31,10 @@ public class UIManager : MonoBehaviour
     {
         if (gameScene)
         {
-            if (Input.GetKeyDown(KeyCode.Escape))
+            // Once the player is dead, Escape leaves the death screen and its frozen time alone.
+            if (Input.GetKeyDown(KeyCode.Escape) && playerInventory.currentHealth > 0f)
             {
-                // A timeScale of exactly 0 means paused, so Escape toggles; the death freeze also
-                // reads as paused and Escape resumes it.
+                // A timeScale of exactly 0 means paused, so Escape toggles.
                 if (Time.timeScale == 0f)
                 {
                     Time.timeScale = 1f;
@@ -139,6 +139,8 @@ public class UIManager : MonoBehaviour
 
     public void ReturnToMenu()
     {
+        // Cleared for the same reason as in RestartGame, before the next game starts from the menu.
+        playerInventory.bossKilled = false;
         Time.timeScale = 1f;
         SceneManager.LoadScene(0);
     }

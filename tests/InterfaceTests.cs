@@ -52,9 +52,14 @@ public class InterfaceTests : GameTest
         Assert.Equal(1f, Time.timeScale);
         Assert.True(generator == null && Generator != null);
 
+        Inventory.bossKilled = true;
         Scenes.ui.ReturnToMenu();
         Frames(1);
         Assert.Equal(0, Engine.sceneIndex);
+        Scenes.ui.StartGame();
+        Frames(40);
+        Assert.False(Panel("WinScreen").activeSelf);
+        Assert.Equal(1f, Time.timeScale);
         Scenes.ui.ExitGame();
         Assert.True(Engine.quitRequested);
     }

@@ -107,5 +107,7 @@ public class PlayerTests : GameTest
         Assert.True(GameObject.FindGameObjectWithTag("DeathScreen").transform.GetChild(0).gameObject.activeSelf);
         Frames(61);
         Assert.Equal(0f, Time.timeScale);
+        Press(KeyCode.Escape);
+        Assert.Equal(0f, Time.timeScale);
     }
 }
