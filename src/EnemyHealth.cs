@@ -26,6 +26,8 @@ public class EnemyHealth : MonoBehaviour
     // Method to handle the enemy taking damage
     public void TakeDamage(int damage)
     {
+        // The body can still be hit in the 0.7 s before it is destroyed; those hits do nothing.
+        if (currentHealth <= 0) return;
         // The killing hit also plays this sound, but the death sound replaces it on the same
         // source within the same call.
         playSound(playerInventory.skeletonHurtSounds[Random.Range(0, playerInventory.skeletonHurtSounds.Count)]);
@@ -97,10 +99,8 @@ public class EnemyHealth : MonoBehaviour
         // Find every Rigidbody component in the body parts and add force
         foreach (GameObject bodyPart in bodyParts)
         {
-            // The integer Random.Range(-1,1) gives only -1 or 0, so each axis gets -0.5 or 0 and
-            // parts only fly toward negative axes.
-            bodyPart.GetComponent<Rigidbody>().AddForce(new Vector3(Random.Range(-1,1), Random.Range(-1,1), Random.Range(-1,1)) * 0.5f, ForceMode.Impulse); // Add force to each body part
-            bodyPart.GetComponent<Rigidbody>().AddTorque(new Vector3(Random.Range(-1,1), Random.Range(-1,1), Random.Range(-1,1)) * 0.5f, ForceMode.Impulse); // Add torque to each body part
+            bodyPart.GetComponent<Rigidbody>().AddForce(new Vector3(Random.Range(-1f,1f), Random.Range(-1f,1f), Random.Range(-1f,1f)) * 0.5f, ForceMode.Impulse); // Add force to each body part
+            bodyPart.GetComponent<Rigidbody>().AddTorque(new Vector3(Random.Range(-1f,1f), Random.Range(-1f,1f), Random.Range(-1f,1f)) * 0.5f, ForceMode.Impulse); // Add torque to each body part
             // This downward push is the only thing that makes parts sink, since gravity is off.
             bodyPart.GetComponent<Rigidbody>().AddForce(Vector3.down * 0.2f, ForceMode.Impulse); // Add downward force to each body part
         }
