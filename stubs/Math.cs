@@ -148,7 +148,7 @@ namespace UnityEngine
             }
         }
 
-        static float Wrap(float degrees)
+        internal static float Wrap(float degrees)
         {
             degrees %= 360f;
             return degrees < 0f ? degrees + 360f : degrees;
@@ -271,8 +271,7 @@ namespace UnityEngine
         /// <summary>The shortest turn from current to target, in degrees from -180 to 180.</summary>
         public static float DeltaAngle(float current, float target)
         {
-            float delta = (target - current) % 360f;
-            if (delta < 0f) delta += 360f;
+            float delta = Quaternion.Wrap(target - current);
             return delta > 180f ? delta - 360f : delta;
         }
     }
