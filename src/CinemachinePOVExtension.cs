@@ -29,7 +29,8 @@ public class CinemachinePOVExtension : CinemachineExtension
                 {
                     // Read as (yaw, pitch), pitch from -180 to 180 so an upward tilt survives the
                     // clamp.
-                    startingRotation = new Vector3(transform.localRotation.eulerAngles.y, Mathf.DeltaAngle(0f, transform.localRotation.eulerAngles.x), 0f);
+                    Vector3 euler = transform.localRotation.eulerAngles;
+                    startingRotation = new Vector3(euler.y, Mathf.DeltaAngle(0f, euler.x), 0f);
                 }
 
                 
