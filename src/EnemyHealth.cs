@@ -84,7 +84,7 @@ public class EnemyHealth : MonoBehaviour
         // Random chance to spawn a health potion
         if(!isBoos && Random.Range(0, 3) == 0){
             // Spawn a health potion at the enemy's position
-            GameObject potion = Instantiate(healPotion, new Vector3(transform.position.x, transform.position.y - 0.161467f, transform.position.z), Quaternion.identity);
+            Instantiate(healPotion, new Vector3(transform.position.x, transform.position.y - 0.161467f, transform.position.z), Quaternion.identity);
         }
 
         // Add a Rigidbody without gravity to each body part

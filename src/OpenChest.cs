@@ -77,7 +77,7 @@ public class OpenChest : MonoBehaviour
     IEnumerator DestroyLock(){
         // Wait for a short delay before destroying the chest
         ParticleSystem.EmissionModule emission = coinParticles.emission;
-        emission.rateOverTime = (float)(randomMoneyAmount + 10);
+        emission.rateOverTime = randomMoneyAmount + 10;
         coinParticles.Play();
 
         yield return new WaitForSeconds(2);

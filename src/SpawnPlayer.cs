@@ -23,7 +23,7 @@ public class SpawnPlayer : MonoBehaviour
         {
             // Get a random room position
             Vector3Int startPosition = generator.GetRandomRoomPosition("startRoom");
-            spawnPoint = new Vector3Int(startPosition.x, startPosition.y, startPosition.z);
+            spawnPoint = startPosition;
 
             // Spawn the player at the spawn point
             spawnPoint = new Vector3(spawnPoint.x + 0.5f, spawnPoint.y + 1f, spawnPoint.z + 0.5f);
