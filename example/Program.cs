@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -55,7 +54,7 @@ public static class Program
                 string name = token.Substring(0, eq);
                 float value = float.Parse(token.Substring(eq + 1), CultureInfo.InvariantCulture);
                 if (axisNames.TryGetValue(name, out string axis)) axes[axis] = value;
-                else ((Slider)typeof(UIManager).GetField(name + "Slider", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(Scenes.ui)
+                else ((Slider)Scenes.FieldOf(Scenes.ui, name + "Slider")?.GetValue(Scenes.ui)
                         ?? throw new ArgumentException(name)).value = value;
             }
             else if (Enum.TryParse(token, out KeyCode key)) keys.Add(key);
