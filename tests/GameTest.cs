@@ -76,6 +76,9 @@ public abstract class GameTest : IDisposable
 
     protected static GameObject Sword => GameObject.FindGameObjectWithTag("WeaponPosition").transform.GetChild(0).gameObject;
 
+    /// <summary>The background music source, which OpenDoor switches to the boss music.</summary>
+    protected static AudioSource Music => Field<AudioSource>(UnityEngine.Object.FindAnyObjectByType<OpenDoor>(), "backgroundMusic");
+
     protected static bool Played(Component owner, AudioClip clip) => owner.GetComponent<AudioSource>().played.Contains(clip);
 
     protected static Vector3Int Cell(Vector3 position) =>

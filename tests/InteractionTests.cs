@@ -15,8 +15,6 @@ public class InteractionTests : GameTest
 
     static string Crosshair => Scenes.interactText.gameObject.activeSelf ? Scenes.crosshair.color + " " + Scenes.interactText.text : Scenes.crosshair.color + "";
 
-    static AudioSource Music => Field<AudioSource>(Object.FindAnyObjectByType<OpenDoor>(), "backgroundMusic");
-
     [Fact]
     public void ChestGivesAKeyAndCoinsOnce()
     {

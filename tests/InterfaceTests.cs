@@ -103,7 +103,7 @@ public class InterfaceTests : GameTest
     public void EndMusicReplacesTheMusicOnce()
     {
         StartGame();
-        var music = Field<AudioSource>(Object.FindAnyObjectByType<OpenDoor>(), "backgroundMusic");
+        var music = Music;
         var endMusic = Field<AudioClip>(Panel("WinScreen").GetComponent<EndScreenMusicPlayer>(), "endMusic");
         Assert.NotSame(endMusic, music.clip);
         Panel("WinScreen").SetActive(true);
